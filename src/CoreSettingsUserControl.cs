@@ -188,9 +188,12 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
             LoadSettings();
 
             _grid.UserDeletedRow += savedStateChanged;
+            // Mono never raises UserDeletedRow, so a deleted row is also caught as it leaves the list.
+            _chosenCategories.ListChanged += (sender, e) => { if (e.ListChangedType == ListChangedType.ItemDeleted) savedStateChanged(sender, e); };
             _fiscalEveryNCheckBox.ValueChanged += savedStateChanged;
             _defaultPaymentBox.SelectedValueChanged += savedStateChanged;
             _cheatPaymentBox.SelectedValueChanged += savedStateChanged;
+            _fiscalClientBox.CheckedChanged += savedStateChanged;
             // Handle destruction triggers formClosing, which offers to save unsaved edits.
             HandleDestroyed += formClosing;
         }

@@ -9,7 +9,6 @@ using Resto.BackApi.Core.BackgroundTask.Extensions;
 using Resto.UI.Common;
 using Resto.UI.Common.Helpers;
 using System.Windows.Forms;
-using Resto.Common.WorkshiftState;
 using Resto.Data;
 using Resto.Framework.Data;
 using Newtonsoft.Json;

@@ -77,6 +77,8 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
 			};
 
 			_grid.CellValidating += grid_CellValueValidating;
+			// Mono parses the text before CellValidating, so text that is not a number ends up here.
+			_grid.DataError += (sender, e) => MessageBox.Show("Не удалось распознать введёную сумму, сумма может быть только целым числом");
 			_grid.AutoResizeColumns();
 
 
@@ -92,6 +94,8 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
 			LoadSettings();
 			_grid.CellValueChanged += grid_CellValueEdited;
 			_grid.UserDeletedRow += _gridChanged;
+			// Mono never raises UserDeletedRow, so a deleted row is also caught as it leaves the list.
+			_timeIntervals.ListChanged += (sender, e) => { if (e.ListChangedType == ListChangedType.ItemDeleted) _gridChanged(sender, e); };
 			// Destroying the handle is treated as closing, so unsaved changes lead to a save
 			// question at that point.
 			this.HandleDestroyed += formClosing;
@@ -192,18 +196,18 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
 		{
 			// Interval has only a getter, so its column is read-only and only amount cells are
 			// checked.
-			bool intervalCell = (e.ColumnIndex == _grid.Columns["Interval"].Index);
+			bool intervalCell = (_grid.Columns[e.ColumnIndex].DataPropertyName == "Interval");
 			var dataItem = _grid.Rows[e.RowIndex].DataBoundItem;
 			if (!intervalCell)
 			{
 				int i = 0;
-				if (int.TryParse(e.FormattedValue.ToString(), out i))
+				if (int.TryParse(Convert.ToString(e.FormattedValue), out i))
 				{
 					return;
 				}
 				// An empty cell is accepted so an amount can be cleared back to null. Any other
 				// non-integer text cancels the edit and keeps the user in the cell.
-				if (e.FormattedValue.ToString() != "")
+				if (Convert.ToString(e.FormattedValue) != "")
 				{
 					MessageBox.Show("Не удалось распознать введёную сумму, сумма может быть только целым числом");
 					e.Cancel = true;
