@@ -27,12 +27,21 @@ public abstract class Host : IDisposable
 	{
 		timer.Tick += (s, e) =>
 		{
-			foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && answered.Add(f)).ToList())
+			foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
 			{
-				// Mono's message box keeps its text in msgbox_text.
-				if (form.GetType().Name == "MessageBoxForm")
-					shown.Add(Field<string>(form, "msgbox_text"));
-				answer(form);
+				if (!answered.Add(form))
+				{
+					// The answer left it open: close it, and fail the test.
+					shown.Add("still open: " + form.Text);
+					form.DialogResult = DialogResult.Cancel;
+				}
+				else
+				{
+					// Mono's message box keeps its text in msgbox_text.
+					if (form.GetType().Name == "MessageBoxForm")
+						shown.Add(Field<string>(form, "msgbox_text"));
+					answer(form);
+				}
 			}
 		};
 		timer.Start();

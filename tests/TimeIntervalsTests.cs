@@ -57,7 +57,7 @@ public class TimeIntervalsTests : Host
 		});
 		Assert.Equal(10, lowestEnd);
 		Assert.Equal(9, highestStart);
-		Answering(add.PerformClick, form => Press(form, "ProcessDialogKey", Keys.Escape));
+		Assert.Empty(Answering(add.PerformClick, form => Press(form, "ProcessDialogKey", Keys.Escape)));
 		var grid = Field<DataGridView>(control, "_grid");
 		Assert.Equal(new[] { "9:00 - 10:00" }, Labels(grid));
 		Assert.True(Field<Button>(control, "_saveButton").Enabled);
