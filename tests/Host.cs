@@ -22,6 +22,7 @@ public abstract class Host : IDisposable
 	readonly HashSet<Form> answered = new HashSet<Form>();
 	Action<Form> answer = Reply(DialogResult.Cancel);
 	List<string> shown = new List<string>();
+	string store;
 
 	protected Host()
 	{
@@ -50,6 +51,8 @@ public abstract class Host : IDisposable
 	public void Dispose()
 	{
 		timer.Dispose();
+		if (store != null)
+			File.Delete(store);
 		Assert.Empty(shown);
 	}
 
@@ -74,12 +77,12 @@ public abstract class Host : IDisposable
 		return form => form.DialogResult = result;
 	}
 
-	protected static string Store(string login = "admin")
+	protected string Store(string login = "admin")
 	{
-		var path = Path.GetTempFileName();
-		File.Copy("sample-store.json", path, true);
-		Open(path, login);
-		return path;
+		store = Path.GetTempFileName();
+		File.Copy("sample-store.json", store, true);
+		Open(store, login);
+		return store;
 	}
 
 	/// <summary>Opens the store as a start of the example does; called again, it stands for a restart.</summary>
