@@ -168,7 +168,7 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
 			new DayOfWeekSum(DayOfWeek.Thursday),
 			new DayOfWeekSum(DayOfWeek.Friday),
 			new DayOfWeekSum(DayOfWeek.Saturday),
-			new DayOfWeekSum((DayOfWeek)7)
+			new DayOfWeekSum(DayOfWeek.Sunday)
 		};
 		public TimeInterval(int from, int to){
 			StartTime = from;

@@ -132,6 +132,7 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
 				// any row yet.
 				_timeIntervals.Add(new TimeInterval(window.from, window.to));
 			}
+			window.Dispose();
 		}
 
 		private void buttonSaveClick(object sender, EventArgs e)
