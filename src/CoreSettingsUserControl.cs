@@ -253,12 +253,12 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
                         // Stored ids are looked up in the current non-deleted lists, and a missing
                         // type leaves that combo with no selection. For example, if the saved id
                         // matches the third fiscal type, index 2 is selected.
-                        PaymentType intervalSettings = _fiscalPayments.FirstOrDefault(p => p.Id == coreSettings.defaultPaymentGuid);
-                        if (intervalSettings != null)
-                            _defaultPaymentBox.SelectedIndex = _fiscalPayments.IndexOf(intervalSettings);
-                        PaymentType eventsSettings = _nonFiscalPayments.FirstOrDefault(p => p.Id == coreSettings.cheatPaymentGuid);
-                        if (eventsSettings != null)
-                            _cheatPaymentBox.SelectedIndex = _nonFiscalPayments.IndexOf(eventsSettings);
+                        PaymentType defaultPayment = _fiscalPayments.FirstOrDefault(p => p.Id == coreSettings.defaultPaymentGuid);
+                        if (defaultPayment != null)
+                            _defaultPaymentBox.SelectedIndex = _fiscalPayments.IndexOf(defaultPayment);
+                        PaymentType cheatPayment = _nonFiscalPayments.FirstOrDefault(p => p.Id == coreSettings.cheatPaymentGuid);
+                        if (cheatPayment != null)
+                            _cheatPaymentBox.SelectedIndex = _nonFiscalPayments.IndexOf(cheatPayment);
                         // A stored value outside the box's 0 to 100 range makes this assignment
                         // throw. The catch then reports it, and the fields after it are not
                         // filled.
