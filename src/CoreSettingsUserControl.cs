@@ -27,8 +27,8 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
     public class CoreSettingsUserControl : UserControl
     {
         TableLayoutPanel _layoutPanel;
-        TableLayoutPanel _rightPanel;
-        TableLayoutPanel _leftPanel;
+        TableLayoutPanel _settingsPanel;
+        TableLayoutPanel _categoriesPanel;
         FlowLayoutPanel _categoriesHeader;
         DataGridView _grid;
 
@@ -75,14 +75,14 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
             _layoutPanel.Dock = DockStyle.Fill;
             _layoutPanel.AutoSizeMode = AutoSizeMode.GrowOnly;
 
-            _leftPanel = new TableLayoutPanel();
-            _leftPanel.Dock = DockStyle.Fill;
-            _leftPanel.AutoSizeMode = AutoSizeMode.GrowOnly;
+            _categoriesPanel = new TableLayoutPanel();
+            _categoriesPanel.Dock = DockStyle.Fill;
+            _categoriesPanel.AutoSizeMode = AutoSizeMode.GrowOnly;
 
-            _rightPanel = new TableLayoutPanel();
-            _rightPanel.Dock = DockStyle.Fill;
-            _rightPanel.AutoSizeMode = AutoSizeMode.GrowOnly;
-            _rightPanel.Width *= 3;
+            _settingsPanel = new TableLayoutPanel();
+            _settingsPanel.Dock = DockStyle.Fill;
+            _settingsPanel.AutoSizeMode = AutoSizeMode.GrowOnly;
+            _settingsPanel.Width *= 3;
 
             _categoriesHeader = new FlowLayoutPanel();
             _categoriesHeader.Dock = DockStyle.Fill;
@@ -117,70 +117,69 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
             _categoriesHeader.Controls.Add(_categoriesBox);
             _categoriesHeader.Controls.Add(_addCategoryButton);
 
-            _leftPanel.Controls.Add(_categoriesHeader, 0, 0);
-            _leftPanel.Controls.Add(_grid, 0, 1);
+            _categoriesPanel.Controls.Add(_categoriesHeader, 0, 0);
+            _categoriesPanel.Controls.Add(_grid, 0, 1);
 
-            _rightPanel.Height = _leftPanel.Height;
+            _settingsPanel.Height = _categoriesPanel.Height;
             _defaultPaymentLabel = new Label();
             _defaultPaymentLabel.Text = "Фискальный тип оплаты:";
             _defaultPaymentLabel.Width *= 3;
             _defaultPaymentLabel.TextAlign = ContentAlignment.MiddleRight;
             _defaultPaymentLabel.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_defaultPaymentLabel, 0, 0);
+            _settingsPanel.Controls.Add(_defaultPaymentLabel, 0, 0);
             _defaultPaymentBox = new ComboBox();
             _defaultPaymentBox.DropDownStyle = ComboBoxStyle.DropDownList;
             // Items are added in list order, so an index in _fiscalPayments is also the combo
             // index that LoadSettings selects.
             _defaultPaymentBox.Items.AddRange(_fiscalPayments.ToArray());
             _defaultPaymentBox.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_defaultPaymentBox, 1, 0);
+            _settingsPanel.Controls.Add(_defaultPaymentBox, 1, 0);
 
             _cheatPaymentLabel = new Label();
             _cheatPaymentLabel.Text = "Нефискальный тип оплаты:";
             _cheatPaymentLabel.Width *= 3;
             _cheatPaymentLabel.TextAlign = ContentAlignment.MiddleRight;
             _cheatPaymentLabel.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_cheatPaymentLabel, 0, 1);
+            _settingsPanel.Controls.Add(_cheatPaymentLabel, 0, 1);
             _cheatPaymentBox = new ComboBox();
             _cheatPaymentBox.DropDownStyle = ComboBoxStyle.DropDownList;
             // Same ordering rule as the fiscal box, matched against _nonFiscalPayments.
             _cheatPaymentBox.Items.AddRange(_nonFiscalPayments.ToArray());
             _cheatPaymentBox.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_cheatPaymentBox, 1, 1);
+            _settingsPanel.Controls.Add(_cheatPaymentBox, 1, 1);
 
             _fiscalClientLabel = new Label();
             _fiscalClientLabel.Text = "Фискализировать первый заказ гостя:";
             _fiscalClientLabel.Width *= 3;
             _fiscalClientLabel.TextAlign = ContentAlignment.MiddleRight;
             _fiscalClientLabel.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_fiscalClientLabel, 0, 2);
+            _settingsPanel.Controls.Add(_fiscalClientLabel, 0, 2);
             _fiscalClientBox = new CheckBox();
             _fiscalClientBox.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_fiscalClientBox, 1, 2);
+            _settingsPanel.Controls.Add(_fiscalClientBox, 1, 2);
 
             _fiscalEveryNCheckBoxLabel = new Label();
             _fiscalEveryNCheckBoxLabel.Text = "Фискализировать каждый N чек:";
             _fiscalEveryNCheckBoxLabel.Width *= 3;
             _fiscalEveryNCheckBoxLabel.TextAlign = ContentAlignment.MiddleRight;
             _fiscalEveryNCheckBoxLabel.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_fiscalEveryNCheckBoxLabel, 0, 3);
+            _settingsPanel.Controls.Add(_fiscalEveryNCheckBoxLabel, 0, 3);
             _fiscalEveryNCheckBox = new NumericUpDown();
             // Only the minimum is set, so the range is 0 up to the control's default maximum of
             // 100.
             _fiscalEveryNCheckBox.Minimum = 0;
             _fiscalEveryNCheckBox.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_fiscalEveryNCheckBox, 1, 3);
+            _settingsPanel.Controls.Add(_fiscalEveryNCheckBox, 1, 3);
 
             _saveButton = new Button();
             _saveButton.Text = "💾";
             _saveButton.Click += new EventHandler(buttonSaveClick);
             _saveButton.Margin = new Padding(3, 50, 3, 3);
-            _rightPanel.Controls.Add(_saveButton, 1, 4);
+            _settingsPanel.Controls.Add(_saveButton, 1, 4);
 
-            // _rightPanel takes column 0 and _leftPanel column 1, so the payment settings appear
-            // to the left of the category grid.
-            _layoutPanel.Controls.Add(_leftPanel, 1, 0);
-            _layoutPanel.Controls.Add(_rightPanel, 0, 0);
+            // The payment settings take column 0, to the left of the category grid.
+            _layoutPanel.Controls.Add(_categoriesPanel, 1, 0);
+            _layoutPanel.Controls.Add(_settingsPanel, 0, 0);
 
             Controls.Add(_layoutPanel);
             // Loading before the handlers below are attached keeps the values it sets from marking
