@@ -263,13 +263,13 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
 				var raw = PluginSettingsService.Serialize(raw_settings);
 				pluginSettings.RawValue = raw;
 
-				var disableMethodCall = ServiceClientFactory.FrontUpdateService.UpdatePluginSettings(new List<ByValue<PluginSettings>>
+				var serviceMethodCall = ServiceClientFactory.FrontUpdateService.UpdatePluginSettings(new List<ByValue<PluginSettings>>
 				{
 					new ByValue<PluginSettings>(pluginSettings)
 				});
 
 				// The updated record is sent to the server through the front update service.
-				new AsyncCallHelper<object>().Call(disableMethodCall);
+				new AsyncCallHelper<object>().Call(serviceMethodCall);
 			}
 			else
 			{
@@ -287,12 +287,12 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
 				// LoadSettings looks up.
 				var item = new PluginSettings(Guid.NewGuid(), settingsId, "PaymentIntegration", raw);
 
-				var disableMethodCall = ServiceClientFactory.FrontUpdateService.UpdatePluginSettings(new List<ByValue<PluginSettings>>
+				var serviceMethodCall = ServiceClientFactory.FrontUpdateService.UpdatePluginSettings(new List<ByValue<PluginSettings>>
 				{
 					new ByValue<PluginSettings>(item)
 				});
 
-				new AsyncCallHelper<object>().Call(disableMethodCall);
+				new AsyncCallHelper<object>().Call(serviceMethodCall);
 			}
 			savedState = true;
 			_saveButton.Enabled = false;
