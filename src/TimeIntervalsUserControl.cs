@@ -198,11 +198,9 @@ namespace LormeDor.Back.Plugins.PaymentIntegration
 			// Interval has only a getter, so its column is read-only and only amount cells are
 			// checked.
 			bool intervalCell = (_grid.Columns[e.ColumnIndex].DataPropertyName == "Interval");
-			var dataItem = _grid.Rows[e.RowIndex].DataBoundItem;
 			if (!intervalCell)
 			{
-				int i = 0;
-				if (int.TryParse(Convert.ToString(e.FormattedValue), out i))
+				if (int.TryParse(Convert.ToString(e.FormattedValue), out _))
 				{
 					return;
 				}
